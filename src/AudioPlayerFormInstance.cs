@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace AudioTools
+{
+    public class AudioPlayerFormInstance : Maintenance.CustomFormBaseClass<frmAudioPlayer>
+    {
+    }
+}
