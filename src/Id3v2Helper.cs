@@ -162,6 +162,7 @@ namespace AudioTools
                         }
 
                         // Write the Tag
+                        Array.Clear(tag, 0, 128);
                         byte[] id3TagId = Encoding.ASCII.GetBytes("TAG");
                         byte[] bTitle = Encoding.ASCII.GetBytes(info.Title.Substring(0, Math.Min(info.Title.Length, 29)) + "\0");
                         byte[] bArtist = Encoding.ASCII.GetBytes(info.Artist.Substring(0, Math.Min(info.Artist.Length, 29)) + "\0");
