@@ -98,20 +98,20 @@ namespace AudioTools
                         if ((Encoding.ASCII.GetString(tag, 0, 3)).Trim() == "TAG")
                         {
                             // Title
-                            string title = (Encoding.ASCII.GetString(tag, 3, 30)).Trim();
+                            string title = (Encoding.ASCII.GetString(tag, 3, 30)).Trim() + "\0";
                             if (title.Contains("\0"))
                             {
                                 id3.Title = title.Substring(0, title.IndexOf('\0'));
                             }
 
                             // Artist
-                            string artist = (Encoding.ASCII.GetString(tag, 33, 30)).Trim();
+                            string artist = (Encoding.ASCII.GetString(tag, 33, 30)).Trim() + "\0";
                             if (artist.Contains("\0"))
                             {
                                 id3.Artist = artist.Substring(0, artist.IndexOf('\0'));
                             }
                             // Album
-                            string album = (Encoding.ASCII.GetString(tag, 63, 30)).Trim();
+                            string album = (Encoding.ASCII.GetString(tag, 63, 30)).Trim() + "\0";
                             if (album.Contains("\0"))
                             {
                                 id3.Album = album.Substring(0, album.IndexOf('\0'));
@@ -121,7 +121,7 @@ namespace AudioTools
                             id3.Year = year.TrimEnd('\0');
 
                             // Comment
-                            string comment = (Encoding.ASCII.GetString(tag, 97, 30)).Trim();
+                            string comment = (Encoding.ASCII.GetString(tag, 97, 30)).Trim() + "\0";
                             if (comment.Contains("\0"))
                             {
                                 id3.Comment = comment.Substring(0, comment.IndexOf('\0'));
@@ -159,10 +159,12 @@ namespace AudioTools
                         {
                             // no existing tag found though, so append it to the end
                             stream.Position = stream.Length;
+                            Array.Clear(tag, 125, 2);
+                            tag[127] = 255;
                         }
 
                         // Write the Tag
-                        Array.Clear(tag, 0, 128);
+                        Array.Clear(tag, 0, 125);
                         byte[] id3TagId = Encoding.ASCII.GetBytes("TAG");
                         byte[] bTitle = Encoding.ASCII.GetBytes(info.Title.Substring(0, Math.Min(info.Title.Length, 29)) + "\0");
                         byte[] bArtist = Encoding.ASCII.GetBytes(info.Artist.Substring(0, Math.Min(info.Artist.Length, 29)) + "\0");

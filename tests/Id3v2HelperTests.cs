@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace AudioTools.Tests
@@ -30,13 +32,26 @@ namespace AudioTools.Tests
             Assert.Equal("Office", read.Album);
             Assert.Equal("2024", read.Year);
             Assert.Equal("first", read.Comment);
+            byte[] bytes = File.ReadAllBytes(path);
+            Assert.Equal(255, bytes[427]);
 
+            bytes[426] = 3;
+            bytes[427] = 12;
+            File.WriteAllBytes(path, bytes);
             helper.SetId3v1TagInfo(new Id3Info { Title = "Memo", Year = "99" });
-            Assert.Equal(428, new FileInfo(path).Length);
+            bytes = File.ReadAllBytes(path);
+            Assert.Equal(428, bytes.Length);
+            Assert.Equal(new byte[] { 3, 12 }, bytes.Skip(426));
             read = helper.GetId3v1TagInfo();
             Assert.Equal("Memo", read.Title);
             Assert.Equal("", read.Artist);
             Assert.Equal("99", read.Year);
+
+            Encoding.ASCII.GetBytes(new string('x', 30) + "Smith".PadRight(30)).CopyTo(bytes, 303);
+            File.WriteAllBytes(path, bytes);
+            read = helper.GetId3v1TagInfo();
+            Assert.Equal(new string('x', 30), read.Title);
+            Assert.Equal("Smith", read.Artist);
         }
 
         [Fact]
